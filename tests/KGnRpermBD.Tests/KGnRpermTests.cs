@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
-using KGnRpermBD;
 using Xunit;
 
 namespace KGnRpermBD.Tests
@@ -45,6 +44,15 @@ namespace KGnRpermBD.Tests
             object datos;
             string error;
             Assert.Equal(0, Conecta("ana", "clave", out datos, out error));
+        }
+
+        /// <summary>
+        /// Aborts the stand-in and opens it again on the same port, dropping every session.
+        /// </summary>
+        void Reinicia()
+        {
+            host.Abort();
+            host = AppServer.Program.Abrir(port);
         }
 
         /// <summary>
@@ -239,12 +247,6 @@ namespace KGnRpermBD.Tests
             Reinicia();
             COMException e = Assert.Throws<COMException>(() => bridge.AS_GetProviderNames());
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
-        }
-
-        void Reinicia()
-        {
-            host.Abort();
-            host = AppServer.Program.Abrir(port);
         }
 
         [Fact]
