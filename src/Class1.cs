@@ -52,7 +52,7 @@ namespace KGnRpermBD
         }
         /// <summary>
         /// Rebuilds the channel from the stored server values and replays the last login input. A
-        /// login result of 1 is treated as failure and raised to the caller with the server's error
+        /// login result of 1 is treated as failure and raised to the caller with the login's error
         /// text. The retry that follows only runs if this succeeds.
         /// </summary>
         void InicializaServer()
@@ -99,12 +99,10 @@ namespace KGnRpermBD
             }
             catch (TimeoutException e)
             {
+                // The server may have applied the delta before the reply timed out, so it is not
+                // sent again: the channel is rebuilt and the timeout is reported.
                 InicializaServer();
-                object aRetorno3;
-                aRetorno3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (aRetorno3 == null)
-                    return DBNull.Value;
-                return aRetorno3;
+                throw new COMException(e.GetType().FullName + this.Message);
             }
             catch (Exception e)
             {
@@ -377,18 +375,18 @@ namespace KGnRpermBD
             }
             catch (CommunicationException e)
             {
-                // Communication and timeout failures come back as a return value of 0 with the
-                // message, not as an exception. This keeps InicializaServer's check (result 1)
-                // from treating a dropped connection as a rejected login.
+                // Communication and timeout failures come back as the failure result 1 with the
+                // message, not as an exception, so InicializaServer raises them like a rejected
+                // login.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -613,12 +611,10 @@ namespace KGnRpermBD
             }
             catch (TimeoutException e)
             {
+                // The statement may have run before the reply timed out, so it is not run again:
+                // the channel is rebuilt and the timeout is reported.
                 InicializaServer();
-                Object[] data1 = (Object[])pDataIN;
-                Object[] data2;
-                int aRetorno = com.EjecutarSQL(data1, out data2, out pStError);
-                pDataOUT = data2;
-                return aRetorno;
+                throw new COMException(e.GetType().FullName + "  " + this.Message);
             }
             catch (Exception e)
             {

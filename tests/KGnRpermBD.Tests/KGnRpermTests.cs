@@ -18,6 +18,7 @@ namespace KGnRpermBD.Tests
         readonly int port;
         ServiceHost host;
         readonly KGnRperm bridge = new KGnRperm();
+        const string Inactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KGnRpermTests()
         {
@@ -235,18 +236,24 @@ namespace KGnRpermBD.Tests
             object paquete = bridge.AS_GetRecords(proveedor, -1, out recs, 0, "", ref parametros, ref owner);
             Assert.Equal("r1", Encoding.UTF8.GetString((byte[])paquete));
 
+            // Under Mono the old channel reports the restart as a timeout, after which the server
+            // may already have applied the call: the delta and the statement are not sent again,
+            // and the rebuilt channel serves the next call.
             Reinicia();
-            Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates(proveedor, "r2", -1, out errores, ref owner));
-            Assert.Equal("r1\nr2", Encoding.UTF8.GetString((byte[])bridge.AS_GetRecords(proveedor, -1, out recs, 0, "", ref parametros, ref owner)));
+            COMException e = Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates(proveedor, "r2", -1, out errores, ref owner));
+            Assert.EndsWith(Inactividad, e.Message);
+            Assert.Equal("r1", Encoding.UTF8.GetString((byte[])bridge.AS_GetRecords(proveedor, -1, out recs, 0, "", ref parametros, ref owner)));
 
             Reinicia();
             object datos;
             string error;
+            e = Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "select 1" }, out datos, out error));
+            Assert.EndsWith(Inactividad, e.Message);
             Assert.Equal(0, bridge.EjecutarSQL(new object[] { "select 1" }, out datos, out error));
 
             Reinicia();
-            COMException e = Assert.Throws<COMException>(() => bridge.AS_GetProviderNames());
-            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
+            e = Assert.Throws<COMException>(() => bridge.AS_GetProviderNames());
+            Assert.EndsWith(Inactividad, e.Message);
         }
 
         [Fact]
