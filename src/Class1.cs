@@ -38,8 +38,8 @@ namespace KGnRpermBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_port;
         /// <summary>
         /// Text shown to the COM caller when a call fails because of the connection or a timeout
         /// and is not retried.
@@ -57,7 +57,7 @@ namespace KGnRpermBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -338,8 +338,8 @@ namespace KGnRpermBD
         {
             // Kept so InicializaServer can rebuild the channel with the same two values after a
             // failure.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = valueA;
+            g_port = valueB;
 
             // Replaces the previous channel without closing it. From here on, every call uses the
             // new channel.
