@@ -195,8 +195,7 @@ namespace KGnRpermBD
             try
             {
 
-                object aRetorno = com.AS_DataRequest(ProviderName, _data);
-                return aRetorno;
+                return com.AS_DataRequest(ProviderName, _data);
             }
             catch (FaultException e)
             {
@@ -205,8 +204,7 @@ namespace KGnRpermBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object retorno2 = com.AS_DataRequest(ProviderName, _data);
-                return retorno2;
+                return com.AS_DataRequest(ProviderName, _data);
             }
             catch (TimeoutException e)
             {
@@ -224,8 +222,7 @@ namespace KGnRpermBD
         {
             try
             {
-                object aRetorno = com.AS_GetProviderNames();
-                return aRetorno;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException e)
             {
@@ -234,8 +231,7 @@ namespace KGnRpermBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object aRetorno2 = com.AS_GetProviderNames();
-                return aRetorno2;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -254,8 +250,7 @@ namespace KGnRpermBD
         {
             try
             {
-                object aRetorno = com.AS_GetParams(ProviderName, ref OwnerData);
-                return aRetorno;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -264,8 +259,7 @@ namespace KGnRpermBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object aRetorno2 = com.AS_GetParams(ProviderName, ref OwnerData);
-                return aRetorno2;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -283,8 +277,7 @@ namespace KGnRpermBD
         {
             try
             {
-                object aRetorno = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return aRetorno;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -293,8 +286,7 @@ namespace KGnRpermBD
             catch (CommunicationException e)
             {
                 InicializaServer();
-                object aRetorno2 = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return aRetorno2;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -441,8 +433,7 @@ namespace KGnRpermBD
         {
             try
             {
-                DateTime fecha = com.BuscarFechaServidor();
-                return fecha;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -529,9 +520,7 @@ namespace KGnRpermBD
             try
             {
                 Object[] data1 = (Object[])pDataIN;
-                int aRetorno = com.GenerarRMT(data1);
-
-                return aRetorno;
+                return com.GenerarRMT(data1);
             }
             catch (FaultException e)
             {
